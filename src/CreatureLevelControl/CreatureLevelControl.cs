@@ -35,7 +35,7 @@ public class CreatureLevelControl : BaseUnityPlugin
 		itemConfigFileActive = Config.Bind("1 - General", "Use item YAML config", Toggle.On, new ConfigDescription("Applies the ItemConfig*.yml files.", null, new ConfigurationManagerAttributes { CustomDrawer = DrawToggleWithEditButton(itemConfigLoader) }));
 		itemConfigFileActive.SettingChanged += (_, _) => Reload(itemConfigLoader);
 		itemConfigLoader.FileData.ValueChanged += () => Reload(itemConfigLoader);
-		itemConfigLoader.FileData.Value = Directory.GetFiles(Paths.ConfigPath, itemConfigLoader.FilePattern).OrderBy(f => f, StringComparer.Ordinal).Select(File.ReadAllText).ToList();
+		itemConfigLoader.FileData.Value = FilesOf(itemConfigLoader).Select(File.ReadAllText).ToList();
 
 		new Harmony(ModGUID).PatchAll(Assembly.GetExecutingAssembly());
 	}
@@ -58,12 +58,14 @@ public class CreatureLevelControl : BaseUnityPlugin
 		}
 	}
 
+	private static IEnumerable<string> FilesOf(ConfigFile.Loader loader) => Directory.GetFiles(Paths.ConfigPath, loader.FilePattern).OrderBy(f => f, StringComparer.Ordinal);
+
 	private static Action<ConfigEntryBase> DrawToggleWithEditButton(ConfigFile.Loader loader) => entry =>
 	{
 		entry.BoxedValue = GUILayout.Toggle((Toggle)entry.BoxedValue == Toggle.On, "") ? Toggle.On : Toggle.Off;
 		if (GUILayout.Button(loader.EditButtonName))
 		{
-			string? path = Directory.GetFiles(Paths.ConfigPath, loader.FilePattern).OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault();
+			string? path = FilesOf(loader).FirstOrDefault();
 			if (path == null)
 			{
 				File.WriteAllText(path = Path.Combine(Paths.ConfigPath, loader.FilePattern.Replace("*", "")), "");
