@@ -42,13 +42,8 @@ namespace BepInEx.Configuration
 
 	public class ConfigDescription
 	{
-		public ConfigDescription(string description, object? acceptableValues, params object[] tags)
-		{
-			Description = description;
-			Tags = tags;
-		}
+		public ConfigDescription(string description, object? acceptableValues, params object[] tags) => Tags = tags;
 
-		public string Description { get; }
 		public object[] Tags { get; }
 	}
 

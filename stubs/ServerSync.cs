@@ -3,16 +3,19 @@ using System;
 
 namespace ServerSync;
 
-public class ConfigSync(string name)
+public class ConfigSync
 {
-	public readonly string Name = name;
+	public ConfigSync(string name)
+	{
+	}
 }
 
-public class CustomSyncedValue<T>(ConfigSync configSync, string identifier, T value)
+public class CustomSyncedValue<T>
 {
-	public readonly string Identifier = $"{configSync.Name}/{identifier}";
-	private T value = value;
+	private T value;
 	public event Action? ValueChanged;
+
+	public CustomSyncedValue(ConfigSync configSync, string identifier, T value) => this.value = value;
 
 	public T Value
 	{

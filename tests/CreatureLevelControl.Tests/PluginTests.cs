@@ -62,11 +62,12 @@ public class PluginTests
 		string existing = Path.Combine(Game.ConfigFolder("Wood: {weight: 1}"), "ItemConfig0.yml");
 		Start(Path.GetDirectoryName(existing)!);
 		ConfigEntry<Toggle> toggle = CreatureLevelControl.itemConfigFileActive;
+		System.Action<ConfigEntryBase> drawer = toggle.Description.Tags.OfType<ConfigurationManagerAttributes>().Single().CustomDrawer!;
 		GUILayout.pressedButton = "Edit Item YAML config";
 
-		toggle.Description.Tags.OfType<ConfigurationManagerAttributes>().Single().CustomDrawer!(toggle);
+		drawer(toggle);
 		Paths.ConfigPath = Game.ConfigFolder();
-		toggle.Description.Tags.OfType<ConfigurationManagerAttributes>().Single().CustomDrawer!(toggle);
+		drawer(toggle);
 
 		string created = Path.Combine(Paths.ConfigPath, "ItemConfig.yml");
 		Assert.Equal("", File.ReadAllText(created));
