@@ -257,23 +257,23 @@ public class ItemConfig
 			return finalConfigs;
 		}
 
-		protected override void ParsePrimarySection(Section creatureSection)
+		protected override void ParsePrimarySection(Section section)
 		{
-			string key = creatureSection.dictKey.ToLower();
+			string key = section.dictKey.ToLower();
 			if (!configs.TryGetValue(key, out ItemConfig config))
 			{
 				configs[key] = config = new ItemConfig();
 			}
 
-			ParseScalarFromObject(ref config.itemWeight, creatureSection, "weight");
-			ParseScalarFromObject(ref config.itemWeightFactor, creatureSection, "weight factor");
-			ParseWorldlevelToSingleScalar(ref config.worldLevelToLootAmount, creatureSection, "amount");
-			ParseScalarFromObject(ref config.itemStack, creatureSection, "stack");
-			ParseScalarFromObject(ref config.itemStackFactor, creatureSection, "stack factor");
-			ParseWorldlevelToSingleScalar(ref config.worldLevelToLootPickup, creatureSection, "pickup");
-			ParseWorldlevelToSingleScalar(ref config.worldLevelToItemTeleportable, creatureSection, "teleportable");
-			ParseScalarFromObject(ref config.itemFloating, creatureSection, "floating");
-			ParseWorldlevelToSingleScalar(ref config.worldLevelToItemLoss, creatureSection, "loss");
+			ParseScalarFromObject(ref config.itemWeight, section, "weight");
+			ParseScalarFromObject(ref config.itemWeightFactor, section, "weight factor");
+			ParseWorldlevelToSingleScalar(ref config.worldLevelToLootAmount, section, "amount");
+			ParseScalarFromObject(ref config.itemStack, section, "stack");
+			ParseScalarFromObject(ref config.itemStackFactor, section, "stack factor");
+			ParseWorldlevelToSingleScalar(ref config.worldLevelToLootPickup, section, "pickup");
+			ParseWorldlevelToSingleScalar(ref config.worldLevelToItemTeleportable, section, "teleportable");
+			ParseScalarFromObject(ref config.itemFloating, section, "floating");
+			ParseWorldlevelToSingleScalar(ref config.worldLevelToItemLoss, section, "loss");
 		}
 	}
 
