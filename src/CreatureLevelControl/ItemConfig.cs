@@ -245,12 +245,12 @@ public class ItemConfig
 					}
 				}
 
-				if (finalConfigs.TryGetValue(prefab.name, out ItemConfig itemConfig2))
+				if (finalConfigs.TryGetValue(prefab.name, out ItemConfig prefabConfig))
 				{
-					fillWorldLevels(itemConfig2.worldLevelToLootAmount);
-					fillWorldLevels(itemConfig2.worldLevelToLootPickup);
-					fillWorldLevels(itemConfig2.worldLevelToItemTeleportable);
-					fillWorldLevels(itemConfig2.worldLevelToItemLoss);
+					fillWorldLevels(prefabConfig.worldLevelToLootAmount);
+					fillWorldLevels(prefabConfig.worldLevelToLootPickup);
+					fillWorldLevels(prefabConfig.worldLevelToItemTeleportable);
+					fillWorldLevels(prefabConfig.worldLevelToItemLoss);
 				}
 			}
 
